@@ -128,6 +128,6 @@ public static class Commands
         {
             Console.WriteLine(image.name + ": sprite " + image.sprite.name);
         }
-        Console.WriteLine("buttons: " + string.Join(", ", Object.FindObjectsOfType(typeof(Button)).Cast<Button>().Select(b => b.name)));
+        Console.WriteLine("buttons: " + string.Join(", ", Object.FindObjectsOfType(typeof(Button)).Cast<Button>().Where(b => b.enabled).Select(b => b.name)));
     }
 }

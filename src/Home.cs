@@ -337,10 +337,12 @@ public class Home : MonoBehaviour
 
     public void NoAdsPurchase()
     {
+        Object.FindObjectOfType<CompleteProject.Purchaser>().BuyNonConsumable();
     }
 
     public void RestorePurchases()
     {
+        Object.FindObjectOfType<CompleteProject.Purchaser>().RestorePurchases();
     }
 
     public void OpenCloseOptions()

@@ -38,6 +38,7 @@ public class Results : MonoBehaviour
 
     public void Continue()
     {
+        continueCallBack();
     }    
 
     void continueCallBack()
@@ -50,6 +51,7 @@ public class Results : MonoBehaviour
 
     public void GoToHome()
     {
+        homeCallBack();
     }
 
     void homeCallBack()

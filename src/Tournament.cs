@@ -162,6 +162,7 @@ public class Tournament : MonoBehaviour
         {
             nameOfEachPlayer.Add(manager.namesList[i]);
             flagOfEachPlayer.Add(manager.playersList[i].GetComponent<PlayerMov>().flagAndName.transform.GetChild(1).GetChild(0).GetComponent<SpriteRenderer>().sprite);
+            skinOfEachPlayer.Add(FindObjectOfType<Globals>().actualSkinList.Find(skin => skin.GetComponent<SkinInfo>().uniqueReferenceNumberOfSkin == manager.playersList[i].transform.GetChild(0).GetComponent<SkinInfo>().uniqueReferenceNumberOfSkin));
             colorOfPlayerList.Add(manager.playersList[i].GetComponent<PlayerMov>().colorOfPlayer);
             pointsOfEachPlayer.Add(0);
             playersStartsWithBoost.Add(manager.playersList[i].GetComponent<PlayerMov>().hasStartingBoost);
@@ -210,11 +211,14 @@ public class Tournament : MonoBehaviour
 
     public void GoToNextRaceButton()
     {
+        numberOfActualRace++;
         manager.Restart();
     }
 
     public void GoToFinalRaceButton()
     {
+        numberOfActualRace++;
+        FinalRaceCallBack();
     }
 
     private void FinalRaceCallBack()

@@ -257,7 +257,7 @@ namespace UnityEngine
         static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         static readonly List<Collider2D> colliders = new List<Collider2D>();
         static readonly Dictionary<long, ContactPair> pairs = new Dictionary<long, ContactPair>();
-        static int stepCount; static long[] T = new long[4]; static long[] T2 = new long[3];
+        static int stepCount;
         static int nextId;
         // Raised whenever a body is added, so colliders look up their body again.
         internal static int bodyVersion;
@@ -305,22 +305,13 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             stepCount++;
-            bodies.RemoveAll(b => b == null);
-            colliders.RemoveAll(c => c == null);
-            long t0 = System.Diagnostics.Stopwatch.GetTimestamp();
             Gather();
-            long t1 = System.Diagnostics.Stopwatch.GetTimestamp();
             foreach (Rigidbody2D body in movingBodies)
             {
                 Move(body, dt);
             }
-            long t2 = System.Diagnostics.Stopwatch.GetTimestamp();
             FindContacts();
-            long t3 = System.Diagnostics.Stopwatch.GetTimestamp();
             SendMessages();
-            long t4 = System.Diagnostics.Stopwatch.GetTimestamp();
-            T[0] += t1 - t0; T[1] += t2 - t1; T[2] += t3 - t2; T[3] += t4 - t3;
-            if (stepCount % 3000 == 0) System.Console.WriteLine("   loop/isort/prune " + string.Join(" ", Array.ConvertAll(T2, x => (x * 1000.0 / System.Diagnostics.Stopwatch.Frequency).ToString("F0")))+ "   gather/move/contacts/send ms: " + string.Join(" ", Array.ConvertAll(T, x => (x * 1000.0 / System.Diagnostics.Stopwatch.Frequency).ToString("F0"))));
         }
 
         /// <summary>Works out which colliders take part and their boxes, and lists the ones that do not move in x order.</summary>
@@ -332,6 +323,7 @@ namespace UnityEngine
             wideColliders.Clear();
             sortedCount = 0;
             narrowWidth = 0f;
+            bodies.RemoveAll(b => b == null);
             foreach (Rigidbody2D body in bodies)
             {
                 body.movingThisStep = !body.isKinematic && body.gameObject.activeInHierarchy;
@@ -350,12 +342,16 @@ namespace UnityEngine
                     body.pendingForce = Vector2.zero;
                 }
             }
-            long q1 = System.Diagnostics.Stopwatch.GetTimestamp();
-            colliders.RemoveAll(c => c == null);
-            T2[2] += System.Diagnostics.Stopwatch.GetTimestamp() - q1;
-            q1 = System.Diagnostics.Stopwatch.GetTimestamp();
-            foreach (Collider2D c in colliders)
+            int kept = 0;
+            for (int i = 0; i < colliders.Count; i++)
             {
+                Collider2D c = colliders[i];
+                // Destroyed colliders leave the list here.
+                if (c == null)
+                {
+                    continue;
+                }
+                colliders[kept++] = c;
                 if (!c.enabled || !c.FindBody())
                 {
                     continue;
@@ -365,9 +361,8 @@ namespace UnityEngine
                 c.startBox = c.box;
                 c.swept = c.box;
             }
-            T2[0] += System.Diagnostics.Stopwatch.GetTimestamp() - q1;
+            colliders.RemoveRange(kept, colliders.Count - kept);
             // The list stays nearly in order from one step to the next, so this is quick.
-            long q0 = System.Diagnostics.Stopwatch.GetTimestamp();
             for (int i = 1; i < colliders.Count; i++)
             {
                 Collider2D c = colliders[i];
@@ -379,7 +374,6 @@ namespace UnityEngine
                 }
                 colliders[j + 1] = c;
             }
-            T2[1] += System.Diagnostics.Stopwatch.GetTimestamp() - q0;
             foreach (Collider2D c in colliders)
             {
                 if (c.liveStep != stepCount)
