@@ -352,9 +352,21 @@ public static class Scenes
             Btn(tab, panel, () => handler.Invoke(test, null));
         }
         test.leaderBoardIsOn = test.progressBarIsOn = test.homeButtonIsOn = test.playerSpriteIsOn = test.botSpritesAreOn = true;
+        // Each field sits in the tab its comment in TestApp names; the rest are in "others".
+        string[][] tabs =
+        {
+            new[] { "backgroundGroup", "homeBGColorInput", "ingameBGColorTopInput", "ingameBGColorBottomInput" },
+            new[] { "noUIGroup", "showLeaderboardToggle", "showProgressBarToggle", "showHomeButtonToggle" },
+            new[] { "progressionGroup", "playerPointsInput" },
+            new[] { "characterGroup", "showPlayerSpriteToggle", "showBotSpriteToggle" },
+            new[] { "cameraGroup", "xPositionOffsetInput", "yPositionOffsetInput", "startCameraZoomInput" },
+            new[] { "mapSelectionGroup", "icyMapToggle", "meadowMapToggle", "desertMapToggle", "rainbowRideToggle", "happyGlassToggle" },
+        };
         foreach (FieldInfo f in typeof(TestApp).GetFields().Where(f => f.FieldType == typeof(InputField) || f.FieldType == typeof(Toggle)))
         {
-            f.SetValue(test, Make(f.Name, T(test.othersGroup)).AddComponent(f.FieldType));
+            string tab = tabs.FirstOrDefault(t => t.Contains(f.Name))?[0] ?? "othersGroup";
+            GameObject group = (GameObject)typeof(TestApp).GetField(tab).GetValue(test);
+            f.SetValue(test, Make(f.Name, T(group)).AddComponent(f.FieldType));
         }
         test.showLeaderboardToggle.isOn = test.showProgressBarToggle.isOn = test.showHomeButtonToggle.isOn = true;
         test.showPlayerSpriteToggle.isOn = test.showBotSpriteToggle.isOn = true;

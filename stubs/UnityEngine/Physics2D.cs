@@ -1,11 +1,12 @@
-// Stand-in for the engine's 2D physics. It is plain, not a physics engine: bodies fall under
-// gravity, take forces and impulses and move by their velocity; every collider is an axis-aligned
-// box placed from its object's world position and scale (rotation is ignored); a moving body is
-// pushed out of solid boxes and loses the speed it had into them; overlapping pairs send the
-// trigger and collision messages. It does not do rotation, torque, friction, bounce, joints,
-// sleeping or continuous collision between solids (triggers are tested against the space a body
-// swept in the step, so a fast body still enters them). Physics2D.Step runs after each round of
-// FixedUpdate.
+// Stand-in for the engine's 2D physics. It is plain, not a physics engine. Each fixed step (after
+// FixedUpdate) a dynamic body falls under gravity, takes its forces and moves by its velocity, first
+// along y then along x; each solid box it moved into pushes it back out, and anything it still
+// overlaps pushes it out along the shallower axis; it loses the speed it had into the other box.
+// Every collider is an axis-aligned box placed from its object's world position and scale (rotation
+// is ignored). Overlapping pairs send the trigger messages (a trigger on either side, at least one
+// rigidbody) or the collision messages (both solid, at least one dynamic body). Triggers are tested
+// against the space a body swept in the step, so a fast body still enters a thin one. It does not do
+// rotation, torque, friction, bounce, joints, sleeping or continuous collision between solids.
 using System;
 using System.Collections.Generic;
 
