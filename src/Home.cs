@@ -282,7 +282,7 @@ public class Home : MonoBehaviour
                 rankImageNew.sprite = globals.rankImages[12];
             }
 
-            levelTextNew.text = "Level " + (level + 1).ToString();
+            levelTextNew.text = "Level " + level.ToString();
         }
     }
 

@@ -1511,7 +1511,7 @@ public class Manager : MonoBehaviour
             {
                 rankImage.sprite = globals.rankImages[13 - 1];
             }
-            levelNumberText.text = "Level " + (level + 1).ToString();
+            levelNumberText.text = "Level " + level.ToString();
 
         }
     }

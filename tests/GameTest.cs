@@ -71,4 +71,20 @@ public abstract class GameTest : IDisposable
     {
         return Object.FindObjectsOfType(typeof(Button)).Cast<Button>().Any(b => b.name == name && b.enabled);
     }
+
+    /// <summary>Starts the game afresh from scene 0 (persistent objects too), keeping PlayerPrefs.</summary>
+    protected static void Relaunch()
+    {
+        EngineHost.Reset();
+        EngineHost.LoadScene(0);
+        EngineHost.Frame();
+    }
+
+    /// <summary>Takes the exceptions the frames reported so far, for a test of an error path.</summary>
+    protected List<string> TakeExceptions()
+    {
+        List<string> taken = new List<string>(exceptions);
+        exceptions.Clear();
+        return taken;
+    }
 }
