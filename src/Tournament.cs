@@ -266,6 +266,7 @@ public class Tournament : MonoBehaviour
         isControlledByHumanList = new List<bool>();
         positionsOfPlayersForNextRace = new List<int>();
         playersStartsWithBoost = new List<bool>();
+        numberOfActualRace = 1;
         GameObject[] playersToDelete = GameObject.FindGameObjectsWithTag("slotTournament");
         foreach (var player in playersToDelete)
         {

@@ -704,6 +704,12 @@ namespace UnityEngine
             events.Clear();
             foreach (ContactEvent e in queued)
             {
+                // A collider that an earlier message of this step turned off, or whose object it
+                // deactivated or destroyed, takes no further part.
+                if (e.suffix != "Exit2D" && (!TakesPart(e.a) || !TakesPart(e.b)))
+                {
+                    continue;
+                }
                 if (e.trigger)
                 {
                     string method = "OnTrigger" + e.suffix;
@@ -717,6 +723,11 @@ namespace UnityEngine
                     SendToSide(e.b, method, Describe(e.a, e.b));
                 }
             }
+        }
+
+        static bool TakesPart(Collider2D c)
+        {
+            return c != null && c.enabled && c.gameObject.activeInHierarchy;
         }
 
         /// <summary>Sends to the scripts on the collider's object and, when different, on its rigidbody's object.</summary>
