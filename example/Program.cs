@@ -13,7 +13,14 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            if (!Commands.Run(line)) break;
+            try
+            {
+                if (!Commands.Run(line)) break;
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is NullReferenceException)
+            {
+                Console.WriteLine(line + ": " + e.Message);
+            }
         }
     }
 }
