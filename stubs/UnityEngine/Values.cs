@@ -71,7 +71,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -168,39 +167,6 @@ namespace UnityEngine
         public static Quaternion Euler(Vector3 euler)
         {
             return Euler(euler.x, euler.y, euler.z);
-        }
-
-        /// <summary>
-        /// The Euler angles in degrees, each in [0, 360), that Euler turns back into this rotation.
-        /// </summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Entries of the rotation matrix R = Ry * Rx * Rz that the angles are read from.
-                float m02 = 2f * (x * z + w * y);
-                float m10 = 2f * (x * y + w * z);
-                float m11 = 1f - 2f * (x * x + z * z);
-                float m12 = 2f * (y * z - w * x);
-                float m22 = 1f - 2f * (x * x + y * y);
-                double ex = Math.Asin(Math.Clamp(-m12, -1f, 1f));
-                double ey;
-                double ez;
-                if (Math.Abs(m12) < 0.9999f)
-                {
-                    ey = Math.Atan2(m02, m22);
-                    ez = Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    // Looking straight up or down: y and z turn about the same axis, so z is taken as 0.
-                    float m00 = 1f - 2f * (y * y + z * z);
-                    float m20 = 2f * (x * z - w * y);
-                    ey = Math.Atan2(-m20, m00);
-                    ez = 0.0;
-                }
-                return new Vector3(WrapDegrees(ex), WrapDegrees(ey), WrapDegrees(ez));
-            }
         }
 
         public static Quaternion Inverse(Quaternion q)
@@ -308,13 +274,6 @@ namespace UnityEngine
             return new Quaternion(r.x / n, r.y / n, r.z / n, r.w / n);
         }
 
-        private static float WrapDegrees(double radians)
-        {
-            double d = radians * 180.0 / Math.PI;
-            d -= Math.Floor(d / 360.0) * 360.0;
-            float f = (float)d;
-            return f >= 360f ? 0f : f;
-        }
     }
 
     /// <summary>
@@ -344,7 +303,6 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color operator +(Color x, Color y)
@@ -454,8 +412,8 @@ namespace UnityEngine
     /// </summary>
     public class Gradient
     {
-        public GradientColorKey[] colorKeys { get; private set; } = new GradientColorKey[0];
-        public GradientAlphaKey[] alphaKeys { get; private set; } = new GradientAlphaKey[0];
+        GradientColorKey[] colorKeys = new GradientColorKey[0];
+        GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
 
         /// <summary>
         /// Replaces the keys with copies of the given ones.
@@ -469,21 +427,11 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Deg2Rad = (float)(Math.PI / 180.0);
         public const float Rad2Deg = (float)(180.0 / Math.PI);
 
         public static float Abs(float f) { return Math.Abs(f); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
-
-        /// <summary>
-        /// The nearest whole number; a value halfway between two goes to the even one.
-        /// </summary>
-        public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 
         /// <summary>
         /// 1 for zero and positive values, -1 for negative ones.
@@ -499,26 +447,9 @@ namespace UnityEngine
             return value > max ? max : value;
         }
 
-        public static int Clamp(int value, int min, int max)
-        {
-            if (value < min)
-            {
-                return min;
-            }
-            return value > max ? max : value;
-        }
-
         public static float Clamp01(float value)
         {
             return Clamp(value, 0f, 1f);
-        }
-
-        /// <summary>
-        /// a + (b - a) * t, with t clamped to [0, 1].
-        /// </summary>
-        public static float Lerp(float a, float b, float t)
-        {
-            return a + (b - a) * Clamp01(t);
         }
 
         /// <summary>
@@ -533,15 +464,6 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        /// <summary>
-        /// True when a and b differ by no more than float rounding: a millionth of the larger
-        /// magnitude, or a millionth for values near zero.
-        /// </summary>
-        public static bool Approximately(float a, float b)
-        {
-            float scale = Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
-            return Math.Abs(a - b) <= 1e-6f * scale;
-        }
     }
 
     public static class Random
