@@ -23,15 +23,6 @@ namespace UnityEngine
     {
         public float friction = 0.4f;
         public float bounciness;
-
-        public PhysicsMaterial2D()
-        {
-        }
-
-        public PhysicsMaterial2D(string name)
-        {
-            this.name = name;
-        }
     }
 
     public struct ContactPoint2D

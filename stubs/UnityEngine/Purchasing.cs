@@ -137,7 +137,7 @@ namespace UnityEngine.Purchasing
         {
             string storeId = storeIDs == null ? null : storeIDs.IdFor(CurrentStore());
             products.RemoveAll(p => p.definition.id == id);
-            products.Add(new Product(new ProductDefinition(id, storeId ?? id, type)));
+            products.Add(new Product(new ProductDefinition(id, storeId ?? id)));
             return this;
         }
 
@@ -161,13 +161,10 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; private set; }
         public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
-
-        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id, string storeSpecificId)
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
     }
 
