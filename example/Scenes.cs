@@ -25,7 +25,7 @@ public static class Scenes
     const float JumpForce = 9f;
 
     static GameObject holder;
-    static GameObject racer, particle, slotPrefab, scorePrefab, reflection, bubble, podium, ramp, boulder, diamond;
+    static GameObject racer, particle, slotPrefab, scorePrefab, reflection, bubble, podium, ramp, boulder, diamond, miniRamp;
     static List<GameObject> skins, tiles, trees, mountains, rotationTriggers;
     static List<Image> maps;
 
@@ -92,10 +92,11 @@ public static class Scenes
 
     /// <summary>
     /// Gives a script's empty scene fields what the scene would: empty lists, "" for strings, and a
-    /// blank placeholder (a child object under the holder, or a named blank asset) for each empty
-    /// reference to an object or an engine component. Fields named in skip stay as they are.
+    /// blank placeholder (a child object under the parent given, or under the prefab holder for a
+    /// "...Prefab" field, or a named blank asset) for each empty reference to an object or an engine
+    /// component. Fields named in skip stay as they are.
     /// </summary>
-    public static void Fill(Component script, Transform holder, params string[] skip)
+    public static void Fill(Component script, Transform parent, params string[] skip)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
@@ -106,9 +107,9 @@ public static class Scenes
             if (t == typeof(string)) f.SetValue(script, "");
             else if (t.IsArray) f.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
             else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(script, Activator.CreateInstance(t));
-            else if (t == typeof(GameObject)) f.SetValue(script, Make(f.Name, holder));
+            else if (t == typeof(GameObject)) f.SetValue(script, Make(f.Name, f.Name.EndsWith("Prefab") ? holder.transform : parent));
             else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(Component).Assembly
-                && t != typeof(Rigidbody2D) && !typeof(Collider2D).IsAssignableFrom(t)) f.SetValue(script, Make(f.Name, holder).AddComponent(t));
+                && t != typeof(Rigidbody2D) && !typeof(Collider2D).IsAssignableFrom(t)) f.SetValue(script, Make(f.Name, parent).AddComponent(t));
             else if (typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t))
             {
                 Object asset = (Object)Activator.CreateInstance(t);
@@ -236,6 +237,10 @@ public static class Scenes
 
         diamond = Make("Diamond", h, typeof(Animation));
         Box(diamond, "diamond", true, 1, 1);
+
+        miniRamp = Make("MiniRamp", h);
+        Box(miniRamp, "miniramp", true, 1, 20);
+        Make("MiniRampSprite", T(miniRamp), typeof(SpriteRenderer));
     }
 
     static GameObject MakeSkin(int index, int reference, bool gemCost, bool winCost, int cost)
@@ -528,6 +533,7 @@ public static class Scenes
         manager.rampPrefab = ramp;
         manager.boulderPrefab = boulder;
         manager.diamondPrefab = diamond;
+        manager.miniRampPrefab = miniRamp;
         manager.circlePositionPrefab = Make("PositionMarker", holder.transform, typeof(Image), typeof(CirclePosition));
         GameObject encourage = Make("EncourageText", holder.transform);
         Make("EncourageWords", T(encourage), typeof(TextMesh), typeof(Animation));

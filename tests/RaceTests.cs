@@ -338,6 +338,12 @@ public class RaceTests : GameTest
         Assert.True(human.rb.velocity.x > 50);
         Assert.Equal(height, human.transform.position.y, 2);
         Until(() => !human.isOnPerfectZone, 0.5f);
+
+        // A mini ramp pushes forward by 10 (once for each of the racer's colliders that meets it).
+        speed = human.rb.velocity.x;
+        Object.Instantiate(manager.miniRampPrefab, human.transform.position, Quaternion.identity);
+        Run("wait 0.017");
+        Assert.True(human.rb.velocity.x >= speed + 10);
     }
 
     [Fact]
