@@ -174,11 +174,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             T own = GetComponent<T>();

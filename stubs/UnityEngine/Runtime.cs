@@ -204,10 +204,11 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static Dictionary<string, JsonElement> values;
+        static string filePath;
 
         static string FilePath
         {
-            get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); }
+            get { return filePath ??= Path.Combine(Application.persistentDataPath, "playerprefs.json"); }
         }
 
         static Dictionary<string, JsonElement> Values
