@@ -23,6 +23,9 @@ public static class Scenes
     // Ground height and tile spacing of each map, as TerrainCreation lays them; the tiles' tops sit at y 0.
     static readonly float[,] TileLayout = { { -8.23f, 9.5f }, { -8.23f, 9.5f }, { -6.1f, 9.5f }, { 2.81f, 18.89f }, { 2.83f, 18.5f }, { -7f, 5.5f } };
     const float JumpForce = 9f;
+    // The rotation and end triggers reach from y -50 to 1950. An upward impulse of 60 (a boosted start, a bomb's
+    // knock-back) lifts a racer about 180 units, and two of them together about 730, so no racer flies over a trigger.
+    const float TriggerHeight = 2000f, TriggerOffsetY = 950f;
 
     static GameObject holder;
     static GameObject racer, particle, slotPrefab, scorePrefab, reflection, bubble, podium, ramp, boulder, diamond, miniRamp;
@@ -176,7 +179,7 @@ public static class Scenes
         for (int i = 0; i < 3; i++)
         {
             GameObject trigger = Make("RotationTrigger" + i, h, typeof(ChangeCameraTrigger));
-            Box(trigger, "changeCameraTrigger", true, 1, 100);
+            Box(trigger, "changeCameraTrigger", true, 1, TriggerHeight, TriggerOffsetY);
             ChangeCameraTrigger values = trigger.GetComponent<ChangeCameraTrigger>();
             values.rotation = rotations[i];
             values.force = 20 + i * 2;
@@ -516,7 +519,7 @@ public static class Scenes
         manager.groundParent = ground;
         manager.changeRotationTriggers = rotationTriggers;
         manager.endTrigger = Make("EndTrigger", holder.transform, typeof(ChangeCameraTrigger));
-        Box(manager.endTrigger, "changeCameraTrigger", true, 1, 100);
+        Box(manager.endTrigger, "changeCameraTrigger", true, 1, TriggerHeight, TriggerOffsetY);
         manager.endTrigger.GetComponent<ChangeCameraTrigger>().finishRace = true;
         manager.endTrigger.GetComponent<ChangeCameraTrigger>().force = 25;
         GameObject pointLine = Make("PointLine", holder.transform, typeof(SpriteRenderer), typeof(Animation), typeof(PointLine));

@@ -253,6 +253,10 @@ public class RaceTests : GameTest
         Assert.True(human.boostIsActive);
         Assert.True(human.rb.velocity.y > 40);
         Assert.True(human.transform.GetChild(8).GetComponent<ParticleSystem>().isPlaying);
+        // Thrown high, it can cross the finish far above the ground (here at y 150); that still ends the race.
+        human.transform.position = new Vector3(2198, 150, 0);
+        Run("wait 0.5");
+        Assert.True(manager.raceHasFinished);
 
         foreach (bool watched in new[] { true, false })
         {
