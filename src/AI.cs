@@ -19,6 +19,7 @@ public class AI : MonoBehaviour
     public AudioSource jumpSound;
     bool hasJumped;
     bool hasDoubleJumped;
+    bool isTouchingSurface;
 
     void Start()
     {
@@ -92,9 +93,10 @@ public class AI : MonoBehaviour
     void FixedUpdate()
     {
 
-        // Near-zero vertical speed counts as standing on the ground, and it also clears both jump
-        // flags.
-        if (Mathf.Abs(rb.velocity.y) < 0.1f && manager.raceHasStarted)
+        // Near-zero vertical speed while touching something counts as standing on the ground, and
+        // it also clears both jump flags. Touching is needed because the speed passes zero at the
+        // top of a jump too.
+        if (Mathf.Abs(rb.velocity.y) < 0.1f && isTouchingSurface && manager.raceHasStarted)
         {
             isInFloor = true;
             hasJumped = false;
@@ -104,12 +106,24 @@ public class AI : MonoBehaviour
         {
             isInFloor = false;
         }
+        // The collision messages of this physics step set it again.
+        isTouchingSurface = false;
 
 
 
 
     }
 
+
+    void OnCollisionEnter2D(Collision2D other)
+    {
+        isTouchingSurface = true;
+    }
+
+    void OnCollisionStay2D(Collision2D other)
+    {
+        isTouchingSurface = true;
+    }
 
     public void Jump()
     {// We have to make the pLayer jump, but a little differently that we do normally

@@ -105,6 +105,7 @@ public class CharacterSelection : MonoBehaviour
     {
         if (!isMenuOpen)
         {
+            isMenuOpen = true;
             characterSelectionPanel.SetActive(true);
             characterSelectionPanel.GetComponent<Animation>().Play();
 
@@ -122,6 +123,7 @@ public class CharacterSelection : MonoBehaviour
 
     public void ClosePanel()
     {
+        isMenuOpen = false;
         characterSelectionPanel.SetActive(false);
     }
 

@@ -65,10 +65,13 @@ public class EyeMov : MonoBehaviour
         // default rotation.
         if (transform.gameObject.transform.parent.parent.gameObject != manager.playersList[0])
         {
+            // Each frame starts afresh, so the eye follows the nearest rival within range, or none.
+            nearestDistanceOfPlayer = 25f;
+            otherPlayer = null;
             for (var i = 0; i < otherPlayersList.Count; i++)
             {
                 // Casting to Vector2 drops z, so only the x/y gap counts.
-                distanceOfPlayer = ((Vector2) (transform.localPosition - otherPlayersList[i].transform.localPosition)).sqrMagnitude;
+                distanceOfPlayer = ((Vector2) (transform.position - otherPlayersList[i].transform.position)).sqrMagnitude;
 
                 if (distanceOfPlayer < nearestDistanceOfPlayer)
                 {

@@ -265,7 +265,11 @@ public class Home : MonoBehaviour
             pointsOfPast += infinitePointsList[infinitePointsList.Count - 1];
 
             Debug.Log(pointsOfPast.ToString());
+        }
 
+        // Past the list the bar is drawn here, also when less than one more level is left.
+        if (level > infinitePointsList.Count)
+        {
             progressLineFillNew.fillAmount =
                 (playerPoints - pointsOfPast) / (float) infinitePointsList[infinitePointsList.Count - 1];
 
@@ -352,8 +356,9 @@ public class Home : MonoBehaviour
         if (optionsButton.GetComponent<Animation>().isPlaying)
         {
             // A tap during playback reverses from the current frame instead of restarting, and
-            // open is left unchanged.
+            // open turns with it.
             optionsButton.GetComponent<Animation>()["OpenCloseOptions"].speed *= -1;
+            open = !open;
             optionsButton.GetComponent<Animation>().Play();
         }
         else

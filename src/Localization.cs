@@ -114,9 +114,19 @@ public class LocalizationManager : MonoBehaviour
             // Every language uses the same file name, so each load overwrites the previous copy.
             string persistentFilePath = Application.persistentDataPath + "/" + "db";
 
-            File.WriteAllBytes(persistentFilePath, reader.bytes);
+            if (string.IsNullOrEmpty(reader.error))
+            {
+                File.WriteAllBytes(persistentFilePath, reader.bytes);
 
-            filePath = persistentFilePath;
+                filePath = persistentFilePath;
+            }
+            else
+            {
+                // A failed read writes no copy; the request's path is no file, so the missing-file
+                // branch below reports it.
+                filePath = path;
+            }
+            reader.Dispose();
         }
         else
         {

@@ -1500,6 +1500,10 @@ public class Manager : MonoBehaviour
         {
             level++;
             differenceInLevels += globals.rankNumbers[globals.rankNumbers.Count - 1];
+        }
+        // Past the table the bar is drawn here, also when less than one more level is left.
+        if(level > globals.rankNumbers.Count)
+        {
             rankProgressBarImage.fillAmount = (float)(points - differenceInLevels) / globals.rankNumbers[globals.rankNumbers.Count - 1];
             globalRankPointsText.text = (points - differenceInLevels).ToString() + " / " + globals.rankNumbers[globals.rankNumbers.Count - 1].ToString();
             // Rank sprites stop at index 12, so every level from 13 up reuses that last sprite.

@@ -30,12 +30,11 @@ public class OneVsOne : MonoBehaviour
          // Indices 0 and 1 are used directly, so the list needs at least two signs.
          rampWarningSignalsList[0].SetActive(false);
         rampWarningSignalsList[1].SetActive(false);
-         // This highlights the saved mode's button, but the next lines reset the flag to false.
-         // The button highlight can therefore show two players while one-player mode is in effect
-         // until a button is pressed.
+         // GetSavedMode sets the flag with the highlight, so it comes after the reset and the two
+         // agree.
+        globals.oneVsOneModeSelected = false;
          GetSavedMode();
         oneVsOneButtonsUI.SetActive(false);
-        globals.oneVsOneModeSelected = false;
     }
 
     // Update is called once per frame
@@ -47,8 +46,10 @@ public class OneVsOne : MonoBehaviour
     public void SelectOnePlayerMode(){
         
         globals.oneVsOneModeSelected = false;
+        // Saved at once, so a switch back to one player is kept as well.
+        SavePreferences();
         onePlayerButton.color = new Color(onePlayerButton.color.r, onePlayerButton.color.g, onePlayerButton.color.b, 1f);
-        twoPlayersButton.color = new Color(onePlayerButton.color.r, onePlayerButton.color.g, onePlayerButton.color.b, 0.3f);
+        twoPlayersButton.color = new Color(twoPlayersButton.color.r, twoPlayersButton.color.g, twoPlayersButton.color.b, 0.3f);
        
         
     }
@@ -56,7 +57,7 @@ public class OneVsOne : MonoBehaviour
         
         globals.oneVsOneModeSelected = true;
         onePlayerButton.color = new Color(onePlayerButton.color.r, onePlayerButton.color.g, onePlayerButton.color.b, 0.3f);
-        twoPlayersButton.color = new Color(onePlayerButton.color.r, onePlayerButton.color.g, onePlayerButton.color.b, 1f);
+        twoPlayersButton.color = new Color(twoPlayersButton.color.r, twoPlayersButton.color.g, twoPlayersButton.color.b, 1f);
         
     }
     

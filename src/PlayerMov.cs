@@ -74,6 +74,7 @@ public class PlayerMov : MonoBehaviour
     TerrainCreation terrainCreation;
     public GameObject redBumperObject;
     bool hasBeenRepelled;
+    bool isTouchingSurface;
     OneVsOne oneVsOneManager;
 
     // Start is called before the first frame update
@@ -117,7 +118,7 @@ public class PlayerMov : MonoBehaviour
         whiteSprite.SetActive(false);
         if(isControledByHuman)
         {
-            playerVentaja = 1 - (levelOfPlayer / 11);
+            playerVentaja = 1 - (levelOfPlayer / 11f);
             //Instanciar el halo
             if (testApp.playerSpriteIsOn)
             {
@@ -318,10 +319,11 @@ public class PlayerMov : MonoBehaviour
         // squashCounterForce is 1 normally and 5 while squashed, so a squashed racer gets a fifth
         // of the forward push. For example, a total of 10 becomes 2.
         rb.AddForce(Vector2.right * totalForce / squashCounterForce, ForceMode2D.Force);
-        // A racer counts as on the floor whenever its vertical speed is under 0.2 once the race
-        // has started, and this also re-arms both jumps. Before the start it never counts as
-        // grounded, so taps do nothing.
-        if (Mathf.Abs(rb.velocity.y) < .2f && manager.raceHasStarted)
+        // A racer counts as on the floor whenever its vertical speed is under 0.2 while it touches
+        // something once the race has started, and this also re-arms both jumps. The speed also
+        // passes zero at the top of a jump, where nothing is touched. Before the start it never
+        // counts as grounded, so taps do nothing.
+        if (Mathf.Abs(rb.velocity.y) < .2f && isTouchingSurface && manager.raceHasStarted)
         {
             isInFloor = true;
             hasDoubleJumped = false;
@@ -331,6 +333,8 @@ public class PlayerMov : MonoBehaviour
         {
             isInFloor = false;
         }
+        // The collision messages of this physics step set it again.
+        isTouchingSurface = false;
         
         if(tail.activeSelf)
         {
@@ -522,6 +526,7 @@ public class PlayerMov : MonoBehaviour
     }
     private void OnCollisionEnter2D(Collision2D other)
     {
+        isTouchingSurface = true;
         if(other.gameObject.tag == "Player")
         {
             whiteSprite.SetActive(true);
@@ -576,6 +581,7 @@ public class PlayerMov : MonoBehaviour
 
     private void OnCollisionStay2D(Collision2D other)
     {
+        isTouchingSurface = true;
         if (other.gameObject.tag == "Player")
         {
             if(gameObject.transform.position.y > other.gameObject.transform.position.y)
@@ -666,7 +672,7 @@ public class PlayerMov : MonoBehaviour
                 {
                     if (playerOnTop.transform.position.y - playerOnBottom.transform.position.y >= 1)
                     {
-                        hasBeenRepelled = true;
+                        playerOnTop.GetComponent<PlayerMov>().hasBeenRepelled = true;
                         RepellBackwards(playerOnTop, -35, 30);
                         if (playerOnBottom.GetComponent<PlayerMov>().isControledByHuman)
                         {

@@ -303,7 +303,7 @@ public class TerrainCreation : MonoBehaviour
     /// </summary>
     public void CreateTrees(GameObject normalTree1, GameObject normalTree2, GameObject snowTree1, GameObject snowTree2, bool createTreesLow)
     {
-        GameObject TreeA = new GameObject();
+        GameObject TreeA = null;
         
         if (globals.numberOfRace % 3 == 0)
         {

@@ -270,19 +270,19 @@ public class TestApp : MonoBehaviour
         //Camera Group
         if (xPositionOffsetInput.text != null)
         {
-            // float.Parse uses the current culture and throws on empty or non-numeric text.
-            // GetInitialData pre-fills "0.0" so that a first close parses.
-            float offsetX = float.Parse(xPositionOffsetInput.text); 
+            // The fields take a dot for decimals, as GetInitialData pre-fills them, whatever the
+            // device's culture. float.Parse throws on empty or non-numeric text.
+            float offsetX = float.Parse(xPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture); 
             xPositionOffset = offsetX;
         }
 
         if (yPositionOffsetInput.text != null)
         {
-            float offsetY = float.Parse(yPositionOffsetInput.text);
+            float offsetY = float.Parse(yPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture);
             yPositionOffset = offsetY;
         }
 
-        zoom = float.Parse(startCameraZoomInput.text);
+        zoom = float.Parse(startCameraZoomInput.text, System.Globalization.CultureInfo.InvariantCulture);
 
         //Others group
         newBannerTopLeft = newBannerTopLeftToggle.isOn;
@@ -300,8 +300,11 @@ public class TestApp : MonoBehaviour
         }
 
         //Progression group
-        int points = int.Parse(playerPointsInput.text);
-        PlayerPrefs.SetInt("points", points);
+        // An empty or non-numeric field keeps the saved points.
+        if (int.TryParse(playerPointsInput.text, out int points))
+        {
+            PlayerPrefs.SetInt("points", points);
+        }
 
         //MapSelection group
         for (int iter = 0; iter < GetComponent<Globals>().isMapSelected.Count; iter++)

@@ -362,8 +362,13 @@ public class Tournament : MonoBehaviour
         {
             if(pointsOfEachPlayer[i] > pointsOfEachPlayer[i-1])
             {
-                // A zero-second wait defers each swap by one frame.
+                // A zero-second wait defers each swap by one frame. Another pass may have swapped
+                // the pair meanwhile, so the order is checked again.
                 yield return new WaitForSeconds(0f);
+                if (pointsOfEachPlayer[i] <= pointsOfEachPlayer[i-1])
+                {
+                    continue;
+                }
                 int points = pointsOfEachPlayer[i];         
                 pointsOfEachPlayer[i] = pointsOfEachPlayer[i-1]; 
                 pointsOfEachPlayer[i-1] = points;          

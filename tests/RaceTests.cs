@@ -164,7 +164,22 @@ public class RaceTests : GameTest
         }
         Assert.Equal(new[] { "3", "2", "1" }, counts);
         Assert.Null(TextOf("Countdown"));
+        // Each racer's eyes follow the rival nearest to them within 5 units, if any; the leader's none.
+        void EyesFollowTheNearest()
+        {
+            foreach (GameObject racer in manager.playersList)
+            {
+                // Child 1 of the skin; a blink hides it for a moment, and hidden eyes don't look round.
+                EyeMov eye = racer.transform.GetChild(0).GetChild(1).GetComponent<EyeMov>();
+                if (!eye.gameObject.activeSelf) continue;
+                float Gap(GameObject other) => ((Vector2)(eye.transform.position - other.transform.position)).sqrMagnitude;
+                GameObject nearest = racer == manager.playersList[0] ? null : eye.otherPlayersList.Where(o => Gap(o) < 25).OrderBy(Gap).FirstOrDefault();
+                Assert.Same(nearest, eye.otherPlayer);
+            }
+        }
+        EyesFollowTheNearest();
         Run("wait 3");
+        EyesFollowTheNearest();
         Assert.All(manager.playersList, p => Assert.True(p.transform.position.x > 10));
         // The leader wears the one scarf and fills the progress bar.
         GameObject leader = manager.playersList[0];
@@ -197,6 +212,19 @@ public class RaceTests : GameTest
         Assert.True(top > ground + 4);
         Assert.Equal(ground, human.transform.position.y, 2);
         Assert.False(human.hasDoubleJumped);
+        // The top of a jump, where the rise stops, is not the floor: a tap after it still double jumps.
+        Run("tap", "wait 1.1", "tap");
+        Assert.True(human.hasDoubleJumped);
+        // A bot made to jump whenever it stands never jumps again in the air: a jump and a double jump at most.
+        AI jumper = manager.playersList.First(p => p != manager.mainPlayer).GetComponent<AI>();
+        float botTop = jumper.transform.position.y;
+        for (int i = 0; i < 150; i++)
+        {
+            jumper.timer = 0;
+            Run("wait 0.02");
+            botTop = Mathf.Max(botTop, jumper.transform.position.y);
+        }
+        Assert.InRange(botTop, ground + 4, ground + 8.5f);
 
         // No bot waits more than 8 s (races under 5) to jump.
         HashSet<GameObject> jumped = new HashSet<GameObject>();
@@ -247,7 +275,8 @@ public class RaceTests : GameTest
         PlayerMov human = Human(manager);
         Assert.True(human.hasStartingBoost);
         Assert.Equal(human.initialSizeOfPlayer + Vector3.one, human.sizeOfPlayer);
-        Assert.Equal(1.6f, human.playerVentaja, 3);
+        // The level's advantage, 1 - level / 11, with the boost's 0.6 on top.
+        Assert.Equal(1 - 1 / 11f + 0.6f, human.playerVentaja, 3);
         Run("wait 2.1");
         // At the start the boost (180 forward, 60 up) goes off, its particles playing.
         Assert.True(human.boostIsActive);
@@ -264,7 +293,7 @@ public class RaceTests : GameTest
             manager = Find<Manager>();
             Assert.True(manager.startCountdown);
             Assert.Equal(watched, Human(manager).hasStartingBoost);
-            Assert.Equal(watched ? 1.6f : 1f, Human(manager).playerVentaja, 3);
+            Assert.Equal(1 - 1 / 11f + (watched ? 0.6f : 0f), Human(manager).playerVentaja, 3);
         }
     }
 
@@ -534,11 +563,15 @@ public class RaceTests : GameTest
         // A ramp's notice lights the sign of the camera that follows the racer meeting it.
         Object.Instantiate(manager.rampPrefab, second.transform.position + new Vector3(40.5f, 0, 0), Quaternion.identity);
         Until(() => versus.rampWarningSignalsList[1].activeSelf, 0.2f);
-        // The next load shows two players chosen.
+        // The next load shows two players chosen, and has them.
         Run("call Manager.Restart", "wait 0.04");
         versus = Find<OneVsOne>();
         Assert.Equal(1, versus.twoPlayersButton.color.a);
         Assert.Equal(0.3f, versus.onePlayerButton.color.a, 3);
+        Assert.True(Find<Globals>().oneVsOneModeSelected);
+        // Switching back to one player is kept too.
+        Run("click SelectOnePlayerMode");
+        Assert.Equal(1, PlayerPrefs.GetInt("numberOfPlayers"));
     }
 
     [Fact]

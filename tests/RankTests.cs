@@ -15,6 +15,8 @@ public class RankTests : GameTest
             // points, level, label, bar, sprite
             (250, 2, "Level 2", "150 / 200", "Rank2"),
             (300, 3, "Level 3", "0 / 300", "Rank3"),
+            // Every entry passed, less than one more level of 1200 past the end.
+            (8000, 13, "Level 13", "200 / 1200", "Rank13"),
             // One level of 1200 past the table's end, nothing yet toward the next.
             (9000, 14, "Level 14", "0 / 1200", "Rank13"),
             // Two more levels of 1200 past the end, 500 left toward the next.
@@ -75,5 +77,11 @@ public class RankTests : GameTest
         Assert.Equal("Rank13", manager.rankImage.sprite.name);
         Assert.False(manager.rankProgressBarImage.gameObject.activeSelf);
         Assert.False(manager.barImage.gameObject.activeSelf);
+
+        // Finishing past the table's end, less than one more level: the bar shows it.
+        PlayerPrefs.SetInt("points", 8000);
+        Run("wait 2.1", "call Manager.HasFinished", "wait 4");
+        Assert.Equal("200 / 1200", manager.globalRankPointsText.text);
+        Assert.Equal("Level 13", manager.levelNumberText.text);
     }
 }

@@ -86,6 +86,19 @@ public class TournamentTests : GameTest
     }
 
     [Fact]
+    public void RowsCountingUpSideBySideStillSettleInOrder()
+    {
+        // Rows gaining alike in pairs count up together, so their sorting passes run side by side
+        // and meet the same pairs.
+        Tournament tournament = StartTournament(0);
+        List<string> names = tournament.nameOfEachPlayer.ToList();
+        tournament.positionsOfPlayersForNextRace = new List<int> { 3, 3, 2, 2, 1, 1 };
+        Run("call Tournament.UpdateScores", "wait 7");
+        Assert.Equal(new[] { "10", "10", "8", "8", "6", "6" }, Rows(tournament, 2));
+        Assert.Equal(new[] { 4, 5, 2, 3, 0, 1 }.Select(i => names[i]), Rows(tournament, 1));
+    }
+
+    [Fact]
     public void ResultsPayTheHumansPlaceShowTheLeaderAndClearTheTournament()
     {
         // The human second: 300 gems; the leader, a bot, on the podium.

@@ -272,12 +272,20 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads a local file at once; no network.</summary>
-    public class WWW
+    /// <summary>Reads a local file at once; no network. A failed read leaves no bytes and tells why in error.</summary>
+    public class WWW : IDisposable
     {
         public WWW(string url)
         {
-            bytes = File.ReadAllBytes(url);
+            try
+            {
+                bytes = File.ReadAllBytes(url);
+            }
+            catch (IOException e)
+            {
+                bytes = new byte[0];
+                error = e.Message;
+            }
         }
 
         public bool isDone
@@ -286,6 +294,12 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get; }
+
+        public string error { get; }
+
+        public void Dispose()
+        {
+        }
     }
 
     public static class Handheld
