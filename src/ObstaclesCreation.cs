@@ -25,19 +25,19 @@ public class ObstaclesCreation : MonoBehaviour
             SetRandomTimer();
            // Spawns ahead of this object's x by 25 to 65 units. One obstacle appears every 0.3 to
            // 0.8 seconds.
-           Createbstacle(25f, 65f, 10f);
+           CreateObstacle(25f, 65f, 10f);
        
        }
      
     }
     
-   void Createbstacle (float minPositionX, float maxPositionX, float height){
+   void CreateObstacle (float minPositionX, float maxPositionX, float height){
        
        // The integer Range excludes its maximum, so the index stays valid. An empty prefab list
        // makes the indexing below throw.
-       int rndPosision = Random.Range(0, obstaclesPrefabList.Count);
+       int randomPrefabIndex = Random.Range(0, obstaclesPrefabList.Count);
        
-       GameObject obstacle = Instantiate(obstaclesPrefabList[rndPosision]);
+       GameObject obstacle = Instantiate(obstaclesPrefabList[randomPrefabIndex]);
        
        float rndDistance = Random.Range(minPositionX, maxPositionX);
        // The vertical position is absolute and does not follow this object's y.
@@ -52,8 +52,7 @@ public class ObstaclesCreation : MonoBehaviour
    }
    
     void SetRandomTimer (){
-       float number = Random.Range(0.3f,0.8f);
-       timer = number;
+       timer = Random.Range(0.3f,0.8f);
    }
    
 }
