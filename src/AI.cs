@@ -13,7 +13,7 @@ public class AI : MonoBehaviour
     private Rigidbody2D rb;
     private bool isInFloor;
     public float timer;
-    private float timer2;
+    private float doubleJumpTimer;
     bool doADoubleJump;
 
     public AudioSource jumpSound;
@@ -46,7 +46,7 @@ public class AI : MonoBehaviour
         // The double-jump delay only counts down after a jump chose to double.
         if (doADoubleJump)
         {
-            timer2 -= Time.deltaTime;
+            doubleJumpTimer -= Time.deltaTime;
 
         }
 
@@ -76,7 +76,7 @@ public class AI : MonoBehaviour
 
         }
 
-        if (timer2 < 0)
+        if (doubleJumpTimer < 0)
         {
             doADoubleJump = false;
             DoubleJump();
@@ -188,15 +188,12 @@ public class AI : MonoBehaviour
 
     int GetIfDoubleJump()
     {
-        var rndNumber = Random.Range(0, 3);
-        return rndNumber;
+        return Random.Range(0, 3);
     }
 
     private void RandomDoubleTimer()
     {
-        float rndNumber = 0;
         // Delay in seconds between the jump and its double jump.
-        rndNumber = Random.Range(0.2f, 1.2f);
-        timer2 = rndNumber;
+        doubleJumpTimer = Random.Range(0.2f, 1.2f);
     }
 }
