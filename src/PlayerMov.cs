@@ -548,8 +548,8 @@ public class PlayerMov : MonoBehaviour
                     playerSpark.Play();
                 }
             }
-            // base.gameObject is this racer, passed as the one on top.
-            CheckIfHasBeenRepelled(base.gameObject, other.gameObject);
+            // This racer is passed as the one on top.
+            CheckIfHasBeenRepelled(gameObject, other.gameObject);
         }
 
 
@@ -599,8 +599,7 @@ public class PlayerMov : MonoBehaviour
     /// </summary>
     public void SetRandomBlinkTime()
     {
-        float random = Random.Range(2f, 7f);
-        blinkTime = random;
+        blinkTime = Random.Range(2f, 7f);
     }
 
     public void DoubleJump()
