@@ -303,28 +303,28 @@ public class TerrainCreation : MonoBehaviour
     /// </summary>
     public void CreateTrees(GameObject normalTree1, GameObject normalTree2, GameObject snowTree1, GameObject snowTree2, bool createTreesLow)
     {
-        GameObject TreeA = null;
+        GameObject chosenTree = null;
         
         if (globals.numberOfRace % 3 == 0)
         {
             if (ventiscaParticles.activeSelf || snowParticles.activeSelf)
             {
-                TreeA = snowTree2;
+                chosenTree = snowTree2;
             }
             else
             {
-                TreeA = normalTree2;
+                chosenTree = normalTree2;
             }
         }
         else
         {
             if (ventiscaParticles.activeSelf || snowParticles.activeSelf)
             {
-                TreeA = snowTree1;
+                chosenTree = snowTree1;
             }
             else
             {
-                TreeA = normalTree1;
+                chosenTree = normalTree1;
             }
         }
 
@@ -332,15 +332,14 @@ public class TerrainCreation : MonoBehaviour
         {
             for (int i = 0; i < 80; i++)
             {
-                // Random local x from 0 to 3499. The variable name says Y, but the value goes into
-                // x.
-                int YPosition = Random.Range(0, 3500);
+                // Random local x from 0 to 3499.
+                int xPosition = Random.Range(0, 3500);
                 float offset = Random.Range(0f, 4.4f);
-                GameObject newTree = Instantiate(TreeA, groundParent.transform);
+                GameObject newTree = Instantiate(chosenTree, groundParent.transform);
                 // Sorting order 3 puts these lower trees in front of the default-order row built
                 // below.
                 newTree.GetComponent<SpriteRenderer>().sortingOrder = 3;
-                newTree.transform.localPosition = new Vector3(YPosition, offset, 0);
+                newTree.transform.localPosition = new Vector3(xPosition, offset, 0);
                 newTree.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 newTree.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
                 float scale = Random.Range(1f, 1.5f);
@@ -349,9 +348,9 @@ public class TerrainCreation : MonoBehaviour
         }
         for (int i = 0; i < 150; i++)
         {
-            int YPosition = Random.Range(0, 3500);
-            GameObject newTree = Instantiate(TreeA, groundParent.transform);
-            newTree.transform.localPosition = new Vector3(YPosition, 6.5f, 0);
+            int xPosition = Random.Range(0, 3500);
+            GameObject newTree = Instantiate(chosenTree, groundParent.transform);
+            newTree.transform.localPosition = new Vector3(xPosition, 6.5f, 0);
             newTree.transform.localRotation = Quaternion.Euler(0, 0, 0);
             float scale = Random.Range(1f, 1.5f);
             newTree.transform.localScale = new Vector3(scale, scale, 1f);
@@ -362,7 +361,7 @@ public class TerrainCreation : MonoBehaviour
         {
             for (int i = 0; i < 310; i++)
             {
-                GameObject newTree = Instantiate(TreeA, groundParent.transform);
+                GameObject newTree = Instantiate(chosenTree, groundParent.transform);
                 // Dense front row: 310 trees 2 apart, from x 200 to 818.
                 newTree.transform.localPosition = new Vector3((200 + (i * 2)), 6.4f, 0);
                 newTree.transform.localRotation = Quaternion.Euler(0, 0, 0);
@@ -371,7 +370,7 @@ public class TerrainCreation : MonoBehaviour
             }
             for (int i = 0; i < 300; i++)
             {
-                GameObject newTree = Instantiate(TreeA, groundParent.transform);
+                GameObject newTree = Instantiate(chosenTree, groundParent.transform);
                 // Middle row from x 204 to 204+299*2.1 ≈ 831.9. It is darkened by 0.2 in HSV value
                 // and sorted behind at -2.
                 newTree.transform.localPosition = new Vector3((204 + (i * 2.1f)), 6.2f, 0);
@@ -389,7 +388,7 @@ public class TerrainCreation : MonoBehaviour
             }
             for (int i = 0; i < 300; i++)
             {
-                GameObject newTree = Instantiate(TreeA, groundParent.transform);
+                GameObject newTree = Instantiate(chosenTree, groundParent.transform);
                 // Back row from x 204 to ≈772.1. It is darker (-0.4) and furthest back at -3.
                 newTree.transform.localPosition = new Vector3((204 + (i * 1.9f)), 6.1f, 0);
                 newTree.transform.localRotation = Quaternion.Euler(0, 0, 0);
@@ -453,16 +452,16 @@ public class TerrainCreation : MonoBehaviour
             int shadowIndex = Random.Range(shadowIndexInferior, shadowIndexSuperior + 1);
             Mountain.transform.GetChild(1).GetComponent<SpriteRenderer>().sprite = mountainShadowList[shadowIndex];
 
-            GameObject Mountain1 = Instantiate(mountainPrefab, mountainsGroupLayer2.transform);
+            GameObject backgroundMountain = Instantiate(mountainPrefab, mountainsGroupLayer2.transform);
             // Background mountains vary by ±0.4 around the given y. With the ice values, 45 of
             // them span -13 to 163.
-            float YPosition1 = Random.Range(positionYOfBGMoutains - 0.4f, positionYOfBGMoutains + 0.4f);
-            Mountain1.transform.localPosition = new Vector3(-13f + (i * separationBetweenBGMountains), YPosition1, 0);
-            Mountain1.transform.localRotation = Quaternion.Euler(0, 0, 0);
-            Mountain1.transform.localScale = new Vector3(scaleOfBackgroundMountains, scaleOfBackgroundMountains, 1f);
-            Mountain1.GetComponent<SpriteRenderer>().color = Mountain.GetComponent<SpriteRenderer>().color;
+            float backgroundYPosition = Random.Range(positionYOfBGMoutains - 0.4f, positionYOfBGMoutains + 0.4f);
+            backgroundMountain.transform.localPosition = new Vector3(-13f + (i * separationBetweenBGMountains), backgroundYPosition, 0);
+            backgroundMountain.transform.localRotation = Quaternion.Euler(0, 0, 0);
+            backgroundMountain.transform.localScale = new Vector3(scaleOfBackgroundMountains, scaleOfBackgroundMountains, 1f);
+            backgroundMountain.GetComponent<SpriteRenderer>().color = Mountain.GetComponent<SpriteRenderer>().color;
             // The background copy takes the front mountain's colour at 70% alpha.
-            Mountain1.GetComponent<SpriteRenderer>().color = new Color(Mountain1.GetComponent<SpriteRenderer>().color.r, Mountain1.GetComponent<SpriteRenderer>().color.g, Mountain1.GetComponent<SpriteRenderer>().color.b, 0.7f);
+            backgroundMountain.GetComponent<SpriteRenderer>().color = new Color(backgroundMountain.GetComponent<SpriteRenderer>().color.r, backgroundMountain.GetComponent<SpriteRenderer>().color.g, backgroundMountain.GetComponent<SpriteRenderer>().color.b, 0.7f);
 
             mountainsFloor.transform.localPosition = new Vector3(227, lowGroundYPosition, 10);
         }
