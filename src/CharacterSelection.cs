@@ -64,12 +64,12 @@ public class CharacterSelection : MonoBehaviour
         totalPlayed = PlayerPrefs.GetInt("numberOfRaces", 0);
         // Slots are created first because the unlock checks iterate over the slot lists. Each
         // unlock pass writes PlayerPrefs before the following read.
-        CreateTheSLots();
+        CreateTheSlots();
         UnlockAllSkinsOfTypeWin();
         GetIfSkinsAreUnlocked();
         ChangePlayerColor(currentSelectedShopImage);
 
-        CreateTheMapSLots();
+        CreateTheMapSlots();
         UnlockAllMapsOfTypeWin();
         GetIfMapsAreUnlocked();
 
@@ -127,11 +127,11 @@ public class CharacterSelection : MonoBehaviour
         characterSelectionPanel.SetActive(false);
     }
 
-    void CreateTheSLots()
+    void CreateTheSlots()
     {
-        var index = globals.actualSkinList.Count;
+        var numberOfSkins = globals.actualSkinList.Count;
 
-        for(int i = 0;i < index; i++)
+        for(int i = 0;i < numberOfSkins; i++)
         {
             // Slot i matches actualSkinList[i]. The listener takes no index, so the clicked slot
             // is found from the event system's selected object.
@@ -274,9 +274,9 @@ public class CharacterSelection : MonoBehaviour
         }
 
         // Stored as six hex digits without alpha, so pure red becomes "FF0000".
-        string colorHls = ColorUtility.ToHtmlStringRGB(actualColor);
+        string colorHex = ColorUtility.ToHtmlStringRGB(actualColor);
 
-        PlayerPrefs.SetString("savedColor", colorHls);
+        PlayerPrefs.SetString("savedColor", colorHex);
 
         globals.playersActualColor = actualColor;
 
@@ -284,11 +284,11 @@ public class CharacterSelection : MonoBehaviour
 
     }
 
-    void CreateTheMapSLots()
+    void CreateTheMapSlots()
     {
-        var index = globals.mapImages.Count;
+        var numberOfMaps = globals.mapImages.Count;
 
-        for (int i = 0; i < index; i++)
+        for (int i = 0; i < numberOfMaps; i++)
         {
             var go = Instantiate(globals.mapImages[i].gameObject, mapGridParent.transform);
             mapsSlotList.Add(go);

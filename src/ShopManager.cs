@@ -63,7 +63,7 @@ public class ShopManager : MonoBehaviour
         UnlockAllMapsOfTypeConsecutive();
         // Slots must exist before MarcarSlotSeleccionado and GetIfSkinsAreUnlocked, because both
         // loop over skinSlotList.
-        CreateTheSLots();
+        CreateTheSlots();
         CreateCorrectPlayerPrefab();
         MarcarSlotSeleccionado();
         GetIfSkinsAreUnlocked();
@@ -163,17 +163,16 @@ public class ShopManager : MonoBehaviour
         amountOfMoneyText.text = totalGems.ToString();
     }
 
-    private void CreateTheSLots()
+    private void CreateTheSlots()
     {
-        int lenght = 0;
         // Only the first two skins get slots unless the TestApp flag is on. Every other loop here
         // is bounded by skinSlotList.Count, so the slot index and the skinsList index stay equal.
-        lenght = 2;
+        int numberOfSlots = 2;
         if (globals.GetComponent<TestApp>().unlockAllMapsAndSkins)
         {
-            lenght = globals.skinsList.Count;
+            numberOfSlots = globals.skinsList.Count;
         }
-        for (int i = 0; i < lenght; i++)
+        for (int i = 0; i < numberOfSlots; i++)
         {
             GameObject skinSlot = Instantiate
                 (globals.skinsList[i].GetComponent<SkinInfo>().shopImageSlot, gridParent.transform);
