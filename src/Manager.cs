@@ -206,10 +206,8 @@ public class Manager : MonoBehaviour
         }
         
         // Int Range excludes the top, giving 5 to 19 seconds.
-        int randomStartSpawnTimer = UnityEngine.Random.Range(5, 20);
-        startSpawnTimer = randomStartSpawnTimer;
-        int randomStartSpawnTimer2 = UnityEngine.Random.Range(5, 20);
-        startSpawnTimer2 = randomStartSpawnTimer2;
+        startSpawnTimer = UnityEngine.Random.Range(5, 20);
+        startSpawnTimer2 = UnityEngine.Random.Range(5, 20);
 
         // Time.time counts from app launch and does not reset with a scene load, so the boost
         // button stays hidden for the first 30 seconds of the session.
@@ -473,17 +471,16 @@ public class Manager : MonoBehaviour
             oneRotationTrigger.transform.localRotation = Quaternion.Euler(0, 0, 0);
         }
 
-        int randomInt2 = 0;
-        randomInt2 = 2200;
-        GameObject oneEndTrigger = Instantiate(endTrigger, new Vector3(randomInt2, 0, 0), Quaternion.identity, groundParent.transform);
-        oneEndTrigger.transform.localPosition = new Vector3(randomInt2, 0, 0);
+        int endPositionX = 2200;
+        GameObject oneEndTrigger = Instantiate(endTrigger, new Vector3(endPositionX, 0, 0), Quaternion.identity, groundParent.transform);
+        oneEndTrigger.transform.localPosition = new Vector3(endPositionX, 0, 0);
         oneEndTrigger.transform.localRotation = Quaternion.Euler(0, 0, 0);
         // World position of the finish, used by the progress bars and the last point line.
         finishPosition = oneEndTrigger.transform.position;
 
         GameObject oneLine = Instantiate(finishLinePrefab, groundParent.transform);
         // The line sits 4 units before the end trigger.
-        oneLine.transform.localPosition = new Vector2(randomInt2 - 4, 6.66f);
+        oneLine.transform.localPosition = new Vector2(endPositionX - 4, 6.66f);
     }
 
     /// <summary>
@@ -525,8 +522,8 @@ public class Manager : MonoBehaviour
         {
             for (int i = 0; i < 6; i++)
             {
-                int randomPositionOfRamp = UnityEngine.Random.Range(-250, -50);
-                GameObject justOneRamp = Instantiate(boulderPrefab, new Vector3(-250 - i*40, 0, 0), Quaternion.identity);
+                int randomPositionOfBoulder = UnityEngine.Random.Range(-250, -50);
+                GameObject oneBoulder = Instantiate(boulderPrefab, new Vector3(-250 - i*40, 0, 0), Quaternion.identity);
             }
         }
         
@@ -539,14 +536,14 @@ public class Manager : MonoBehaviour
     void CreateDiamondLines()
     {
         int randomNumber = UnityEngine.Random.Range(8, 14);
-        int lenght = 2000/randomNumber;
+        int spacing = 2000/randomNumber;
         for (int i = 0; i < randomNumber; i++)
         {
             GameObject groupDiamonds = Instantiate(diamondGroupPrefab);
             int randomDiamondInt = UnityEngine.Random.Range(-100, 100);
-            groupDiamonds.transform.position = new Vector3(200 + i*lenght + randomDiamondInt, 0, 0);
+            groupDiamonds.transform.position = new Vector3(200 + i*spacing + randomDiamondInt, 0, 0);
             // Six diamonds per group, 10 units apart and one unit down.
-            for (int j = 0; j < (6); j++)
+            for (int j = 0; j < 6; j++)
             {
                  GameObject diamond = Instantiate(diamondPrefab, groupDiamonds.transform);
                  diamond.transform.localPosition = new Vector3(j*10, -1, 0);
@@ -965,7 +962,7 @@ public class Manager : MonoBehaviour
             int noAdsValue = PlayerPrefs.GetInt("NoAds", 0);
             if(noAdsValue != 1)
             {
-                Advertisement.Show(new ShowOptions { resultCallback = AdCallbackhandler2 });
+                Advertisement.Show(new ShowOptions { resultCallback = GoToHomeAdCallbackhandler });
             }
             else
             {
@@ -978,7 +975,7 @@ public class Manager : MonoBehaviour
         }
     }
 
-    private void AdCallbackhandler2(ShowResult result)
+    private void GoToHomeAdCallbackhandler(ShowResult result)
     {
          switch (result)
         {
@@ -1039,8 +1036,7 @@ public class Manager : MonoBehaviour
 
             // This is the same list as playersList, not a copy, so the hides and moves below apply
             // to the live player objects.
-            List<GameObject> finalList = new List<GameObject>();
-            finalList = playersList;
+            List<GameObject> finalList = playersList;
             for (int i = 0; i < finalList.Count; i++)
             {
                 // staticPlayerList is read here by the same index as pointsList, so i is the main
@@ -1320,7 +1316,6 @@ public class Manager : MonoBehaviour
         int level = 1;
         int differenceInLevels = 0;
         int pointsLeft = numberOfPoints;
-        int levelReturned = 0;
 
         //goes from 1 to 12
         for (int i = 0; i < globals.rankNumbers.Count; i++)
@@ -1335,8 +1330,7 @@ public class Manager : MonoBehaviour
             //if the pointss are below the rank's limit
             else
             {
-                levelReturned = level;
-                return levelReturned;
+                return level;
             }
         }
 
@@ -1347,8 +1341,7 @@ public class Manager : MonoBehaviour
             differenceInLevels += globals.rankNumbers[globals.rankNumbers.Count - 1];
         }
 
-        levelReturned = level;
-        return levelReturned;
+        return level;
     }
 
     public void CreateEncourageMessage(GameObject player)
