@@ -29,7 +29,7 @@ public class EyeMov : MonoBehaviour
         {
             // The eye sits two levels below its racer, so the grandparent is this eye's own racer
             // and is left out of the rival list.
-            if (player != transform.gameObject.transform.parent.parent.gameObject)
+            if (player != transform.parent.parent.gameObject)
             {
                 otherPlayersList.Add(player);
             }
@@ -41,7 +41,7 @@ public class EyeMov : MonoBehaviour
 
     private void Update()
     {
-        if (transform.gameObject.transform.parent.parent.gameObject.GetComponent<PlayerMov>().playerIsSquashed)
+        if (transform.parent.parent.gameObject.GetComponent<PlayerMov>().playerIsSquashed)
         {
             transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(defaultRotation), Time.deltaTime * 400f);
         }
@@ -50,10 +50,10 @@ public class EyeMov : MonoBehaviour
             if (otherPlayer)
             {
                 Vector3 diff = otherPlayer.transform.position - transform.position;
-                float angleObjectAnother = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
+                float angleToOtherPlayer = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
                 // RotateTowards limits turning to 400 degrees per second; Atan2 gives the z angle
                 // that points the eye at the rival.
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(0, 0, angleObjectAnother), Time.deltaTime * 400f);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(0, 0, angleToOtherPlayer), Time.deltaTime * 400f);
             }
             else
             {
@@ -63,7 +63,7 @@ public class EyeMov : MonoBehaviour
 
         // The first entry in manager.playersList tracks no rival, so its eyes ease back to the
         // default rotation.
-        if (transform.gameObject.transform.parent.parent.gameObject != manager.playersList[0])
+        if (transform.parent.parent.gameObject != manager.playersList[0])
         {
             // Each frame starts afresh, so the eye follows the nearest rival within range, or none.
             nearestDistanceOfPlayer = 25f;

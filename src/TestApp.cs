@@ -272,14 +272,12 @@ public class TestApp : MonoBehaviour
         {
             // The fields take a dot for decimals, as GetInitialData pre-fills them, whatever the
             // device's culture. float.Parse throws on empty or non-numeric text.
-            float offsetX = float.Parse(xPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture); 
-            xPositionOffset = offsetX;
+            xPositionOffset = float.Parse(xPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         if (yPositionOffsetInput.text != null)
         {
-            float offsetY = float.Parse(yPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture);
-            yPositionOffset = offsetY;
+            yPositionOffset = float.Parse(yPositionOffsetInput.text, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         zoom = float.Parse(startCameraZoomInput.text, System.Globalization.CultureInfo.InvariantCulture);
